@@ -1,5 +1,4 @@
 using Arms;
-using MiniRpcLib.Func;
 using UnityEngine;
 using UnityEngine.Networking;
 

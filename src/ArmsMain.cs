@@ -11,7 +11,6 @@ using R2API.Utils;
 using RoR2;
 using RoR2.Skills;
 using MiniRpcLib;
-using MonoMod.Cil;
 using EntityStates;
 using Arms.Items;
 
@@ -204,6 +203,9 @@ namespace Arms
             ValidateItem(new AmphibiousCat(), Items);
             ValidateItem(new BirdCat(), Items);
             ValidateItem(new MetronomeCat(), Items);
+            ValidateItem(new GachaT1(), Items);
+            ValidateItem(new GachaT2(), Items);
+            ValidateItem(new GachaT3(), Items);
             foreach (ItemBase item in Items)
             {
                 item.Init(Config);
@@ -299,6 +301,7 @@ namespace Arms
                     IndexTierDict.Add(itemIndex, temptier);
                 }
             }
+            GachaSelect.Init();
         }
 
         public void ValidateItem(ItemBase item, List<ItemBase> itemList)

@@ -3,7 +3,6 @@ using RoR2;
 using BepInEx.Configuration;
 using R2API;
 using EntityStates;
-using Arms.State;
 using UnityEngine.Networking;
 
 namespace Arms.Items

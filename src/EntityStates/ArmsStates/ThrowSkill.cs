@@ -1,6 +1,5 @@
 using EntityStates.ArmsStates;
 using RoR2;
-using R2API.Networking.Interfaces;
 
 namespace EntityStates.ArmsStates
 {
