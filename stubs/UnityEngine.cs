@@ -177,7 +177,7 @@ namespace UnityEngine
     /// <summary>The scene and its stepping: what the engine's player loop does each frame.</summary>
     public static class Engine
     {
-        /// <summary>Steps the engine: Start for new behaviours, then FixedUpdate and Update.</summary>
+        /// <summary>Steps the engine: Start for new behaviours, FixedUpdate, then Update, with Time advanced by the fixed step.</summary>
         public static void Step(int frames = 1)
         {
             for (int f = 0; f < frames; f++)
@@ -185,17 +185,22 @@ namespace UnityEngine
                 Time.deltaTime = Time.fixedDeltaTime;
                 Time.time += Time.fixedDeltaTime;
                 Time.fixedTime += Time.fixedDeltaTime;
-                foreach (Behaviour b in Live())
-                {
-                    if (!b.started && b)
-                    {
-                        b.started = true;
-                        Scene.Send(b, "Start");
-                    }
-                }
-                foreach (Behaviour b in Live()) Scene.Send(b, "FixedUpdate");
-                foreach (Behaviour b in Live()) Scene.Send(b, "Update");
+                foreach (Behaviour b in Live()) Send(b, null);
+                foreach (Behaviour b in Live()) Send(b, "FixedUpdate");
+                foreach (Behaviour b in Live()) Send(b, "Update");
             }
+        }
+
+        /// <summary>Start runs once, before the behaviour's first FixedUpdate or Update.</summary>
+        private static void Send(Behaviour b, string message)
+        {
+            if (!b) return;
+            if (!b.started)
+            {
+                b.started = true;
+                Scene.Send(b, "Start");
+            }
+            if (b && message != null) Scene.Send(b, message);
         }
 
         public static void StepSeconds(float seconds) => Step(Mathf.RoundToInt(seconds / Time.fixedDeltaTime));

@@ -47,7 +47,7 @@ namespace Arms.Tests
             before = new HashSet<GameObject>(UnityEngine.Object.FindObjectsOfType<GameObject>());
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             foreach (GameObject obj in UnityEngine.Object.FindObjectsOfType<GameObject>())
             {
