@@ -188,7 +188,6 @@ namespace RoR2
 
         public static void Add<T>(T instance) => Of<T>.list.Add(instance);
         public static void Remove<T>(T instance) => Of<T>.list.Remove(instance);
-        public static List<T> GetInstancesList<T>() => Of<T>.list;
     }
 
     public static class Util
@@ -673,9 +672,8 @@ namespace RoR2
     public enum DamageType
     {
         Generic = 0,
-        NonLethal = 1,
-        SuperFriendlyFire = 2,
-        FallDamage = 4,
+        SuperFriendlyFire = 1,
+        FallDamage = 2,
     }
 
     public enum DamageColorIndex
@@ -767,8 +765,6 @@ namespace RoR2
         public enum SortMode
         {
             None,
-            Distance,
-            Angle,
             DistanceAndAngle,
         }
 
@@ -786,8 +782,6 @@ namespace RoR2
                 .Where(h => h.healthComponent && teamMaskFilter.HasTeam(TeamComponent.GetObjectTeam(h.healthComponent.gameObject)))
                 .Select(h => new { h, distance = Vector3.Distance(h.transform.position, searchOrigin), angle = Vector3.Angle(searchDirection, h.transform.position - searchOrigin) })
                 .Where(c => c.distance <= maxDistanceFilter && c.angle <= maxAngleFilter);
-            if (sortMode == SortMode.Distance) found = found.OrderBy(c => c.distance);
-            if (sortMode == SortMode.Angle) found = found.OrderBy(c => c.angle);
             if (sortMode == SortMode.DistanceAndAngle) found = found.OrderBy(c => c.distance).ThenBy(c => c.angle);
             candidates = found.Select(c => c.h).ToList();
         }
@@ -983,7 +977,6 @@ namespace RoR2
         public enum ZoneType
         {
             OutOfBounds,
-            KickOutPlayers,
         }
 
         private readonly HashSet<Collider> inside = new HashSet<Collider>();
