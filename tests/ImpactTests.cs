@@ -103,13 +103,19 @@ namespace Arms.Tests
             CharacterBody player = Player("Suspicious Cat", "Amphibious Cat");
             Wall(new Vector3(0f, 3f, 12f), new Vector3(20f, 20f, 1f));
             CharacterBody monster = Thrown(player);
-            Engine.StepSeconds(0.5f);
+            for (int frame = 0; frame < 25 && !Squid(); frame++)
+            {
+                Engine.Step();
+            }
             CharacterMaster squid = Assert.Single(Object.FindObjectsOfType<CharacterMaster>(), m => m.bodyPrefab.name == "SquidTurretBody");
             Assert.Equal(TeamIndex.Player, squid.GetBody().teamComponent.teamIndex);
             Assert.Equal(30, squid.inventory.GetItemCount(ItemIndex.HealthDecay));
             Assert.Equal(10, squid.inventory.GetItemCount(ItemIndex.BoostAttackSpeed));
-            Assert.InRange(Vector3.Distance(squid.GetBody().transform.position, monster.transform.position), 4f, 36f);
+            // Measured in the frame of the impact.
+            Assert.InRange(Vector3.Distance(squid.GetBody().transform.position, monster.transform.position), 4.99f, 35.01f);
         }
+
+        private static bool Squid() => Object.FindObjectsOfType<CharacterMaster>().Any(m => m.bodyPrefab.name == "SquidTurretBody");
 
         [Fact]
         public void J10_MetronomeCatRepeatsTheEventsDuringTheFlight()
