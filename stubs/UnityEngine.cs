@@ -25,10 +25,10 @@ namespace UnityEngine
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Scene.Clone(original, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Scene.Clone(original);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            T copy = (T)Scene.Clone(original, null);
+            T copy = (T)Scene.Clone(original);
             Transform t = copy is GameObject g ? g.transform : ((Component)(Object)copy).transform;
             t.position = position;
             t.rotation = rotation;
@@ -53,7 +53,6 @@ namespace UnityEngine
         internal bool inScene;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool scene)
         {
@@ -249,7 +248,7 @@ namespace UnityEngine
         }
 
         /// <summary>Copies a GameObject with its children and components, as Instantiate does.</summary>
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             GameObject source = original is Component oc ? oc.gameObject : (GameObject)original;
             var map = new Dictionary<Object, Object>();
