@@ -648,18 +648,7 @@ namespace RoR2
             return transform.TransformPoint(new Vector3(Mathf.Clamp(l.x, -0.5f, 0.5f), Mathf.Clamp(l.y, -0.5f, 0.5f), Mathf.Clamp(l.z, -0.5f, 0.5f)));
         }
 
-        /// <summary>Alternating projection between the two convex shapes meets only when they overlap.</summary>
-        internal bool Overlaps(Collider other)
-        {
-            Vector3 p = transform.position;
-            for (int i = 0; i < 32; i++)
-            {
-                Vector3 q = other.ClosestPoint(p);
-                p = ClosestPoint(q);
-                if ((p - q).magnitude < 1e-3f) return true;
-            }
-            return false;
-        }
+        internal bool Overlaps(Collider other) => Physics.Overlaps(ClosestPoint, other.ClosestPoint, transform.position);
     }
 
     public class HitBoxGroup : MonoBehaviour
@@ -990,8 +979,7 @@ namespace RoR2
             BoxCollider box = GetComponent<BoxCollider>();
             foreach (Collider other in Physics.Live(~0).Where(c => c.gameObject != gameObject).ToList())
             {
-                Vector3 p = other.ClosestPoint(box.transform.position);
-                bool overlaps = (box.ClosestPoint(p) - p).magnitude < 1e-3f;
+                bool overlaps = Physics.Overlaps(box.ClosestPoint, other.ClosestPoint, box.transform.position);
                 if (overlaps && inside.Add(other)) OnTriggerEnter(other);
                 if (!overlaps) inside.Remove(other);
             }

@@ -695,6 +695,19 @@ namespace UnityEngine
         internal static IEnumerable<Collider> Live(int layerMask) => Object.FindObjectsOfType<Collider>()
             .Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 
+        /// <summary>Alternating projection between two convex shapes meets only when they overlap.</summary>
+        internal static bool Overlaps(Func<Vector3, Vector3> closestOnA, Func<Vector3, Vector3> closestOnB, Vector3 start)
+        {
+            Vector3 p = start;
+            for (int i = 0; i < 32; i++)
+            {
+                Vector3 q = closestOnB(p);
+                p = closestOnA(q);
+                if ((p - q).magnitude < 1e-3f) return true;
+            }
+            return false;
+        }
+
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
             Live(layerMask).Where(c => (c.ClosestPoint(position) - position).magnitude <= radius).ToArray();
 
