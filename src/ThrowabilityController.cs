@@ -870,6 +870,7 @@ namespace Arms
         public void H_Reset()
         {
             isHeld = false;
+            canBeDropped = false;
             if ((bool)h_controller)
             {
                 h_controller = null;

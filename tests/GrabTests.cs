@@ -117,6 +117,13 @@ namespace Arms.Tests
             Assert.Equal(held, monster.transform.position);
             Assert.NotSame(ArmsMain.ThrowSkillDef, player.skillLocator.primary.skillDef);
             Assert.False(monster.GetComponent<CapsuleCollider>().isTrigger);
+
+            Interact(player, monster);
+            Assert.True(Controller(monster).isHeld);
+            Assert.True(Controller(player).isHolding);
+            Assert.Same(ArmsMain.ThrowSkillDef, player.skillLocator.primary.skillDef);
+            Interact(player, monster);
+            Assert.True(Controller(monster).isHeld);
         }
 
         [Fact]
