@@ -1,11 +1,25 @@
 // Stand-in for the On.* hooks that MMHOOK generates: each hooked method runs through its chain
 // of hooks, the newest outermost, each given orig. Not the real hook library.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
 namespace On.RoR2
 {
+    internal static class HookChain
+    {
+        /// <summary>Wraps orig in each hook in turn, so the newest hook is outermost.</summary>
+        internal static TOrig Wrap<TOrig, THook>(List<THook> hooks, TOrig orig, Func<THook, TOrig, TOrig> wrap)
+        {
+            foreach (THook hook in hooks.ToArray())
+            {
+                orig = wrap(hook, orig);
+            }
+            return orig;
+        }
+    }
+
     public static class BodyCatalog
     {
         public delegate void orig_Init();
@@ -15,12 +29,7 @@ namespace On.RoR2
 
         internal static void Run(orig_Init orig)
         {
-            foreach (hook_Init hook in hooks.ToArray())
-            {
-                orig_Init inner = orig;
-                orig = () => hook(inner);
-            }
-            orig();
+            HookChain.Wrap(hooks, orig, (hook, inner) => () => hook(inner))();
         }
     }
 
@@ -33,12 +42,7 @@ namespace On.RoR2
 
         internal static void Run(orig_Init orig)
         {
-            foreach (hook_Init hook in hooks.ToArray())
-            {
-                orig_Init inner = orig;
-                orig = () => hook(inner);
-            }
-            orig();
+            HookChain.Wrap(hooks, orig, (hook, inner) => () => hook(inner))();
         }
     }
 
@@ -51,12 +55,7 @@ namespace On.RoR2
 
         internal static void Run(orig_TryZoneStart orig, global::RoR2.MapZone self, Collider other)
         {
-            foreach (hook_TryZoneStart hook in hooks.ToArray())
-            {
-                orig_TryZoneStart inner = orig;
-                orig = (s, o) => hook(inner, s, o);
-            }
-            orig(self, other);
+            HookChain.Wrap(hooks, orig, (hook, inner) => (s, o) => hook(inner, s, o))(self, other);
         }
     }
 }
@@ -72,12 +71,7 @@ namespace On.RoR2.Networking
 
         internal static void Run(orig_OnClientConnect orig, global::RoR2.Networking.GameNetworkManager self, NetworkConnection conn)
         {
-            foreach (hook_OnClientConnect hook in hooks.ToArray())
-            {
-                orig_OnClientConnect inner = orig;
-                orig = (s, c) => hook(inner, s, c);
-            }
-            orig(self, conn);
+            HookChain.Wrap(hooks, orig, (hook, inner) => (s, c) => hook(inner, s, c))(self, conn);
         }
     }
 }
