@@ -1,4 +1,5 @@
 using Arms;
+using Arms.Math;
 using EntityStates;
 using EntityStates.ArmsStates;
 using RoR2;
@@ -152,6 +153,14 @@ namespace Arms.Tests
             Engine.StepSeconds(0.2f);
             Assert.False(Controller(monster).isBeingThrown);
             Near(40f / 3f, monster.characterMotor.velocity.z);
+        }
+
+        [Fact]
+        public void IntegrateSumsAVectorOverItsInterval()
+        {
+            Vector3 sum = AnimationVector.Constant(0f, 2f, new Vector3(1f, 2f, 0f)).Integrate(0f, 2f);
+            Near(2f, sum.x);
+            Near(4f, sum.y);
         }
 
         [Fact]

@@ -102,9 +102,7 @@ namespace Arms.Math
             Vector3 res = Vector3.zero;
             for (int i = 0; i < steps; i++)
             {
-                // Each sample is divided by delta, not multiplied, so for a constant v over t0 0
-                // to t1 1 the result is 20*v/0.05, which is 400v.
-                res += Evaluate(t0 + i * delta) / delta;
+                res += Evaluate(t0 + i * delta) * delta;
             }
             return res;
         }
