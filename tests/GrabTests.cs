@@ -194,6 +194,15 @@ namespace Arms.Tests
             Assert.True(Controller(monster).isHeld);
             Assert.Same(Controller(player), Controller(monster).h_controller);
             Assert.Same(ArmsMain.ThrowSkillDef, player.skillLocator.primary.skillDef);
+
+            // A throw message for a holder that has lost its cats drops the passenger where it is.
+            player.inventory.RemoveItem(ArmsMain.NameIndexDict["Suspicious Cat"]);
+            Vector3 held = monster.transform.position;
+            Controller(monster).SyncControllers(player.gameObject, monster.gameObject, 2, null);
+            Engine.Step(2);
+            Assert.False(Controller(monster).isHeld);
+            Assert.False(Controller(monster).isBeingThrown);
+            Assert.Equal(held, monster.transform.position);
         }
 
         [Fact]

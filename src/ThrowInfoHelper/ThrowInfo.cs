@@ -101,6 +101,8 @@ namespace Arms.ThrowInfoHelper
         {
             isDrop = true;
             isThrow = false;
+            TimedEvents = new List<TimedEvent>();
+            ImpactEvents = new List<BaseEvent>();
         }
 
         /// <summary>

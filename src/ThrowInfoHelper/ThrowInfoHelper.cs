@@ -5,8 +5,9 @@ namespace Arms.ThrowInfoHelper
     /// </summary>
     public enum ThrowTranslation : sbyte
     {
-        Position = 0,
-        Velocity = 1,
+        // 0 is left for a ThrowInfo whose translation is not set.
+        Position = 1,
+        Velocity = 2,
     }
 
     /// <summary>
