@@ -913,10 +913,10 @@ namespace Arms
         #endregion
 
         #region Networking
-        public IRpcAction<ArmInteraction> ServerupdateThrowabilityController { get; set; }
-        public IRpcAction<ArmInteraction> ClientupdateThrowabilityController { get; set; }
+        public static IRpcAction<ArmInteraction> ServerupdateThrowabilityController { get; set; }
+        public static IRpcAction<ArmInteraction> ClientupdateThrowabilityController { get; set; }
 
-        public void SyncControllers(GameObject h_user, GameObject p_user, int interactType, GameObject target)
+        public static void SyncControllers(GameObject h_user, GameObject p_user, int interactType, GameObject target)
         {
             if (NetworkServer.active)
             {
@@ -936,7 +936,7 @@ namespace Arms
             }
         }
 
-        public ThrowabilityController()
+        static ThrowabilityController()
         {
             ClientupdateThrowabilityController = ArmsMain.miniRpc.RegisterAction(Target.Server, (NetworkUser user, ArmInteraction serverData) =>
             {
@@ -965,7 +965,7 @@ namespace Arms
                     if (i == 2)
                     {
 
-                        p.isThrownInfo = CalculateThrowInfo(h);
+                        p.isThrownInfo = p.CalculateThrowInfo(h);
                         p.isThrownInfo.target = t;
                         p.IsThrownBy(h);
                         h.UnsetThrowState();

@@ -1,6 +1,7 @@
 // Stand-in for MiniRpcLib: actions whose messages are written and read back in one process.
 // Not the real library.
 using System;
+using System.Collections.Generic;
 using RoR2;
 using UnityEngine.Networking;
 
@@ -20,6 +21,8 @@ namespace MiniRpcLib
     public class MiniRpcInstance
     {
         public readonly string guid;
+        // Every action registered, in order; the library numbers them by that order on each machine.
+        public readonly List<object> actions = new List<object>();
 
         public MiniRpcInstance(string guid)
         {
@@ -28,7 +31,9 @@ namespace MiniRpcLib
 
         public Action.IRpcAction<T> RegisterAction<T>(Target target, Action<NetworkUser, T> handler) where T : MessageBase, new()
         {
-            return new Action.RpcAction<T>(target, handler);
+            var action = new Action.RpcAction<T>(target, handler);
+            actions.Add(action);
+            return action;
         }
     }
 }

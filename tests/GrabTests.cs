@@ -189,7 +189,7 @@ namespace Arms.Tests
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
             NetworkServer.active = false;
-            Controller(monster).SyncControllers(player.gameObject, monster.gameObject, 0, null);
+            ThrowabilityController.SyncControllers(player.gameObject, monster.gameObject, 0, null);
             Assert.False(NetworkServer.active);
             Assert.True(Controller(monster).isHeld);
             Assert.Same(Controller(player), Controller(monster).h_controller);
@@ -198,11 +198,16 @@ namespace Arms.Tests
             // A throw message for a holder that has lost its cats drops the passenger where it is.
             player.inventory.RemoveItem(ArmsMain.NameIndexDict["Suspicious Cat"]);
             Vector3 held = monster.transform.position;
-            Controller(monster).SyncControllers(player.gameObject, monster.gameObject, 2, null);
+            ThrowabilityController.SyncControllers(player.gameObject, monster.gameObject, 2, null);
             Engine.Step(2);
             Assert.False(Controller(monster).isHeld);
             Assert.False(Controller(monster).isBeingThrown);
             Assert.Equal(held, monster.transform.position);
+
+            // The two actions are registered once, not again for each body that spawns.
+            int registered = ArmsMain.miniRpc.actions.Count;
+            Body("MonsterBody", new Vector3(4f, 1f, 4f));
+            Assert.Equal(registered, ArmsMain.miniRpc.actions.Count);
         }
 
         [Fact]
