@@ -197,7 +197,7 @@ namespace Arms
                         else
                         {
                             isHeld = false;
-                            SyncControllers(h_controller.characterBody.gameObject, characterBody.gameObject, 1, null);
+                            SyncControllers(((bool)h_controller ? h_controller : this).characterBody.gameObject, characterBody.gameObject, 1, null);
                         }
                     }
                     if (isHolding)
@@ -218,7 +218,7 @@ namespace Arms
                         else
                         {
                             isHolding = false;
-                            SyncControllers(characterBody.gameObject, p_controller.characterBody.gameObject, 1, null);
+                            SyncControllers(characterBody.gameObject, ((bool)p_controller ? p_controller : this).characterBody.gameObject, 1, null);
                         }
                     }
                 }
@@ -345,7 +345,7 @@ namespace Arms
                     {
                         isHeld = false;
                         isPickedUp = false;
-                        SyncControllers(h_characterBody.gameObject, characterBody.gameObject, 1, null);
+                        SyncControllers(((bool)h_controller ? h_characterBody : characterBody).gameObject, characterBody.gameObject, 1, null);
                     }
                     if (isPickedUp)
                     {
@@ -363,7 +363,7 @@ namespace Arms
                     if (p_controller == null || !catPowerInfo.canGrab)
                     {
                         isHolding = false;
-                        SyncControllers(characterBody.gameObject, p_characterBody.gameObject, 1, null);
+                        SyncControllers(characterBody.gameObject, ((bool)p_controller ? p_characterBody : characterBody).gameObject, 1, null);
                     }
                     else if (hasThrown)
                     {
