@@ -96,6 +96,11 @@ namespace Arms
             Hooks(); // Setups any hooks we need.
         }
 
+        private void OnEnable()
+        {
+            Hooks(); // Hooks again what OnDisable removed
+        }
+
         private void OnDisable() //Called when unloading mod. Framework that allows mods to be enabled/disabled by users on the fly
         {
             UnHook(); // Call this unhook to remove any hooks you created and prevent them from doubling up
@@ -145,7 +150,9 @@ namespace Arms
         private static void UnHook()
         {
             if (!hooked) return;
+            On.RoR2.MapZone.TryZoneStart -= ThrowabilityController.IsThrowFall;
             On.RoR2.BodyCatalog.Init -= ImplementThrowabilityController;
+            On.RoR2.PickupCatalog.Init -= CreateOptions;
             hooked = false;
         }
 

@@ -108,6 +108,7 @@ namespace Arms.Tests
             finally
             {
                 GameContent.bodyPrefabs.Remove(newBody);
+                Host.Plugin.enabled = true;
                 BodyCatalog.Init();
             }
         }
