@@ -15,9 +15,12 @@ namespace Arms.Math
             Vector3 res;
 
             Vector3 rotation;
-            // If v0 is parallel to Vector3.up the cross product is zero, so the rotation axis
-            // becomes degenerate.
+            // If v0 is parallel to Vector3.up the cross product is zero, so Vector3.right is used.
             Vector3 orthogonal = Vector3.Cross(v0, Vector3.up).normalized;
+            if (orthogonal == Vector3.zero)
+            {
+                orthogonal = Vector3.Cross(v0, Vector3.right).normalized;
+            }
             Vector3 orthogonal_rotated = Vector3.Cross(v0, orthogonal).normalized;
             float longitude = UnityEngine.Random.Range(0.0f, 360.0f);
             // Mathf.Cos and Mathf.Sin take radians, so the 0 to 360 value here is read as radians.
