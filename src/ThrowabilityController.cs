@@ -110,7 +110,7 @@ namespace Arms
         {
 
 
-            if ((bool)Run.instance)
+            if (Run.instance)
             {
                 //Throw Self Cat Setup
                 characterBody = GetComponent<CharacterBody>();
@@ -124,10 +124,10 @@ namespace Arms
                     mass = 1f;
                 }
                 identity = GetComponent<NetworkIdentity>().netId;
-                if ((bool)GetComponent<ModelLocator>() && (bool)GetComponent<ModelLocator>().modelTransform)
+                if (GetComponent<ModelLocator>() && GetComponent<ModelLocator>().modelTransform)
                 {
                     ChildLocator childLocator = GetComponent<ModelLocator>().modelTransform.GetComponent<ChildLocator>();
-                    if ((bool)childLocator)
+                    if (childLocator)
                     {
                         origin = childLocator.FindChild("Chest");
                         if (!origin)
@@ -179,13 +179,13 @@ namespace Arms
 
         private void Update()
         {
-            if ((bool)Run.instance)
+            if (Run.instance)
             {
-                if (characterBody.healthComponent.alive && (bool)origin)
+                if (characterBody.healthComponent.alive && origin)
                 {
                     if (isHeld)
                     {
-                        if ((h_controller != null) && h_characterBody.healthComponent.alive && (bool)h_origin)
+                        if ((h_controller != null) && h_characterBody.healthComponent.alive && h_origin)
                         {
                             Vector3 aim = h_controller.characterBody.inputBank.aimDirection;
                             heldPositionDelta = aim * heldForwardDelta + Vector3.up * heldUpDelta;
@@ -197,12 +197,12 @@ namespace Arms
                         else
                         {
                             isHeld = false;
-                            SyncControllers(((bool)h_controller ? h_controller : this).characterBody.gameObject, characterBody.gameObject, 1, null);
+                            SyncControllers((h_controller ? h_controller : this).characterBody.gameObject, characterBody.gameObject, 1, null);
                         }
                     }
                     if (isHolding)
                     {
-                        if ((p_controller != null) && p_characterBody.healthComponent.alive && (bool)p_origin)
+                        if ((p_controller != null) && p_characterBody.healthComponent.alive && p_origin)
                         {
                             Vector3 aim = characterBody.inputBank.aimDirection;
                             heldPositionDelta = aim * heldForwardDelta + Vector3.up * heldUpDelta;
@@ -218,7 +218,7 @@ namespace Arms
                         else
                         {
                             isHolding = false;
-                            SyncControllers(characterBody.gameObject, ((bool)p_controller ? p_controller : this).characterBody.gameObject, 1, null);
+                            SyncControllers(characterBody.gameObject, (p_controller ? p_controller : this).characterBody.gameObject, 1, null);
                         }
                     }
                 }
@@ -326,7 +326,7 @@ namespace Arms
 
         private void FixedUpdate()
         {
-            if ((bool)Run.instance)
+            if (Run.instance)
             {
                 catPowerInfo = GetCatPowerInfo(this);
                 if (isThrownInfo.isThrow && !isBeingThrown && !hasBeenThrown)
@@ -345,7 +345,7 @@ namespace Arms
                     {
                         isHeld = false;
                         isPickedUp = false;
-                        SyncControllers(((bool)h_controller ? h_characterBody : characterBody).gameObject, characterBody.gameObject, 1, null);
+                        SyncControllers((h_controller ? h_characterBody : characterBody).gameObject, characterBody.gameObject, 1, null);
                     }
                     if (isPickedUp)
                     {
@@ -363,7 +363,7 @@ namespace Arms
                     if (p_controller == null || !catPowerInfo.canGrab)
                     {
                         isHolding = false;
-                        SyncControllers(characterBody.gameObject, ((bool)p_controller ? p_characterBody : characterBody).gameObject, 1, null);
+                        SyncControllers(characterBody.gameObject, (p_controller ? p_characterBody : characterBody).gameObject, 1, null);
                     }
                     else if (hasThrown)
                     {
@@ -451,7 +451,7 @@ namespace Arms
             previousPosition = origin.position;
             throwStartTime = Time.fixedTime;
             internalVelocity = isThrownInfo.Evaluate(0, 0) / mass;
-            if ((bool)isThrownInfo.target)
+            if (isThrownInfo.target)
             {
                 initialDistance = (isThrownInfo.target.transform.position - origin.position).magnitude;
             }
@@ -503,7 +503,7 @@ namespace Arms
                 if (isThrownInfo.GetThrowType() == ThrowType.tracker)
                 {
                     GameObject target = isThrownInfo.target;
-                    if ((bool)target)
+                    if (target)
                     {
                         // Get the Magnitude of the Velocity
                         float throwSpeed = (isThrownInfo.Evaluate(timePassed, Time.fixedDeltaTime) / mass).magnitude;
@@ -715,7 +715,7 @@ namespace Arms
         }
         public Interactability GetInteractability(Interactor activator)
         {
-            if ((bool)activator && (bool)activator.gameObject && (bool)activator.GetComponent<ThrowabilityController>())
+            if (activator && activator.gameObject && activator.GetComponent<ThrowabilityController>())
             {
                 ThrowabilityController throwabilityController = activator.GetComponent<ThrowabilityController>();
 
@@ -756,7 +756,7 @@ namespace Arms
 
             if (h_Controller.isHolding == false)
             {
-                if ((bool)activator.GetComponent<CharacterBody>())
+                if (activator.GetComponent<CharacterBody>())
                 {
                     SyncControllers(h_Controller.characterBody.gameObject, characterBody.gameObject, 0, null);
                 }
@@ -856,7 +856,7 @@ namespace Arms
         public void P_Reset()
         {
             isHolding = false;
-            if ((bool)p_controller)
+            if (p_controller)
             {
                 p_controller = null;
                 p_characterBody = null;
@@ -871,7 +871,7 @@ namespace Arms
         {
             isHeld = false;
             canBeDropped = false;
-            if ((bool)h_controller)
+            if (h_controller)
             {
                 h_controller = null;
                 h_characterBody = null;
