@@ -1259,13 +1259,13 @@ namespace Arms
         {
             Vector3 finalVelocity;
             float currentMagnitude;
-            Ray collisionAngle = new Ray(origin.position, internalVelocity.normalized);
-            if (Physics.SphereCast(collisionAngle, 3f, out RaycastHit hitInfo, 8f, LayerIndex.world.mask))
+            Ray collisionRay = new Ray(origin.position, internalVelocity.normalized);
+            if (Physics.SphereCast(collisionRay, 3f, out RaycastHit hitInfo, 8f, LayerIndex.world.mask))
             {
                 Debug.Log("proper deflect");
 
-                Vector3 altPoint = hitInfo.normal.normalized;
-                Vector3 normalBounce = -altPoint.normalized;
+                Vector3 hitNormal = hitInfo.normal.normalized;
+                Vector3 normalBounce = -hitNormal.normalized;
                 currentMagnitude = Vector3.Dot(normalBounce, internalVelocity);
 
                 Vector3 normalComponents = normalBounce * currentMagnitude;
@@ -1293,14 +1293,14 @@ namespace Arms
             CharacterBody attackerBody = ClientScene.FindLocalObject(isThrownInfo.GetThrowController().identity).GetComponent<ThrowabilityController>().characterBody;
 
             float damageScale = 3f / 8000f;
-            float procCoef = 0.5f;
+            float bounceSpeedScale = 0.5f;
 
             float pointDamage = mass * totalDamage * isThrownInfo.GetDamage() * damageScale;
             Debug.Log(pointDamage);
             Debug.Log(currentMagnitude);
 
             bool crit = Util.CheckRoll(attackerBody.crit, attackerBody.master);
-            float critChecker = 0.5f;
+            float procCoef = 0.5f;
             DamageInfo info = new DamageInfo()
             {
                 attacker = attackerBody.gameObject,
@@ -1313,12 +1313,12 @@ namespace Arms
                 force = Vector3.zero,
                 position = origin.position,
                 procChainMask = new ProcChainMask(),
-                procCoefficient = critChecker
+                procCoefficient = procCoef
             };
 
             SafeTakeDamage(characterBody.healthComponent, info, teamIndex, attackerBody.teamComponent.teamIndex);
 
-            SetVelocity(finalVelocity * procCoef);
+            SetVelocity(finalVelocity * bounceSpeedScale);
 
             ImpactManager();
         }
@@ -1393,7 +1393,7 @@ namespace Arms
 
                 ///Final Damage and Knockback Output
                 bool crit = Util.CheckRoll(attackerBody.crit, attackerBody.master);
-                float critChecker = 0.5f;
+                float procCoef = 0.5f;
                 DamageInfo infoVictim = new DamageInfo()
                 {
                     attacker = attackerBody.gameObject,
@@ -1423,7 +1423,7 @@ namespace Arms
                     force = -finalForce,
                     position = origin.position,
                     procChainMask = new ProcChainMask(),
-                    procCoefficient = critChecker
+                    procCoefficient = procCoef
                 };
 
                 SafeTakeDamage(characterBody.healthComponent, infoSelf, teamIndex, attackerBody.teamComponent.teamIndex);
