@@ -117,15 +117,15 @@ namespace Arms.Items
 
             // Components are added to a prefab loaded through Resources; calling this again adds
             // duplicate components.
-            CatFollower component = ItemBodyModelPrefab.AddComponent<CatFollower>();
-            component.itemDisplay = ItemBodyModelPrefab.AddComponent<ItemDisplay>();
-            component.itemDisplay.rendererInfos = ItemHelpers.ItemDisplaySetup(ItemBodyModelPrefab);
-            component.followerPrefab = ItemFollowerPrefab;
-            component.targetObject = ItemBodyModelPrefab;
-            component.distanceDampTime = 0.1f;
-            component.distanceMaxSpeed = 200f;
+            CatFollower model = ItemBodyModelPrefab.AddComponent<CatFollower>();
+            model.itemDisplay = ItemBodyModelPrefab.AddComponent<ItemDisplay>();
+            model.itemDisplay.rendererInfos = ItemHelpers.ItemDisplaySetup(ItemBodyModelPrefab);
+            model.followerPrefab = ItemFollowerPrefab;
+            model.targetObject = ItemBodyModelPrefab;
+            model.distanceDampTime = 0.1f;
+            model.distanceMaxSpeed = 200f;
             // Extra 90 degree Z rotation applied to the follower model.
-            component.addZRotation = 90;
+            model.addZRotation = 90;
 
             ItemDisplayRuleDict rules = new ItemDisplayRuleDict(new ItemDisplayRule[]
             {

@@ -112,15 +112,15 @@ namespace Arms.Items
             ItemBodyModelPrefab = Resources.Load<GameObject>("@ArmsPluginResources:Assets/ArmsAssets/Follower.prefab");
             ItemFollowerPrefab = Resources.Load<GameObject>(ItemModelPath);
 
-            CatFollower component = ItemBodyModelPrefab.AddComponent<CatFollower>();
-            component.itemDisplay = ItemBodyModelPrefab.AddComponent<ItemDisplay>();
-            component.itemDisplay.rendererInfos = ItemHelpers.ItemDisplaySetup(ItemBodyModelPrefab);
-            component.followerPrefab = ItemFollowerPrefab;
-            component.targetObject = ItemBodyModelPrefab;
-            component.distanceDampTime = 0.25f;
+            CatFollower model = ItemBodyModelPrefab.AddComponent<CatFollower>();
+            model.itemDisplay = ItemBodyModelPrefab.AddComponent<ItemDisplay>();
+            model.itemDisplay.rendererInfos = ItemHelpers.ItemDisplaySetup(ItemBodyModelPrefab);
+            model.followerPrefab = ItemFollowerPrefab;
+            model.targetObject = ItemBodyModelPrefab;
+            model.distanceDampTime = 0.25f;
             // Compared with AxeCat, the follower catches up more slowly: a damp time of 0.25
             // instead of 0.1, and a top speed of 100 instead of 200.
-            component.distanceMaxSpeed = 100f;
+            model.distanceMaxSpeed = 100f;
 
             ItemDisplayRuleDict rules = new ItemDisplayRuleDict(new ItemDisplayRule[]
             {

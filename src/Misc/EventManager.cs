@@ -166,11 +166,11 @@ namespace Arms.Misc
             directorSpawnRequest.onSpawnedServer = (directorSpawnRequest.onSpawnedServer + BuffSpawnedSquid);
             void BuffSpawnedSquid(SpawnCard.SpawnResult result)
             {
-                CharacterMaster component = result.spawnedInstance.GetComponent<CharacterMaster>();
+                CharacterMaster master = result.spawnedInstance.GetComponent<CharacterMaster>();
                 // Uses 30 HealthDecay so the summoned turret expires over time, and gives attack
                 // speed that scales with count: a count of 3 gives 30.
-                component.inventory.GiveItem(ItemIndex.HealthDecay, 30);
-                component.inventory.GiveItem(ItemIndex.BoostAttackSpeed, 10 * this.count);
+                master.inventory.GiveItem(ItemIndex.HealthDecay, 30);
+                master.inventory.GiveItem(ItemIndex.BoostAttackSpeed, 10 * this.count);
             }
             DirectorCore.instance.TrySpawnObject(directorSpawnRequest);
         }
