@@ -91,9 +91,9 @@ namespace Arms.Items
             }
         }
 
-        private static GameObject CreateItemModel(String model_name, Single model_scale)
+        private static GameObject CreateItemModel(string model_name, float model_scale)
         {
-            String str = String.Join("", model_name.Split(new char[0], StringSplitOptions.RemoveEmptyEntries));
+            string str = string.Join("", model_name.Split(new char[0], StringSplitOptions.RemoveEmptyEntries));
             GameObject theModel = Assets.MainAssetBundle.LoadAsset<GameObject>(model_name);
             GameObject result = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("prefabs/networkedobjects/CommandCube"), str);
             Transform transform = theModel.transform;

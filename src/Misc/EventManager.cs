@@ -126,7 +126,7 @@ namespace Arms.Misc
             CharacterBody attackerBody = this.spawner.GetComponent<CharacterBody>();
             Vector3 position = spawnObject.transform.position + Vector3.up * 1f;
             // Each stack adds 4 rockets on top of a base of 4, so a count of 2 launches 12.
-            Int32 fireworkMultiplier = 4 + count * 4;
+            int fireworkMultiplier = 4 + count * 4;
             GameObject launcherGameobject = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/FireworkLauncher"), position, Quaternion.identity);
             FireworkLauncher fireworkLauncher = launcherGameobject.GetComponent<FireworkLauncher>();
             fireworkLauncher.owner = this.spawner;
