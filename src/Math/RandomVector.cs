@@ -12,9 +12,6 @@ namespace Arms.Math
         /// </summary>
         public static Vector3 GetDeviatedVector(Vector3 v0, float d0, float d1)
         {
-            Vector3 res;
-
-            Vector3 rotation;
             // If v0 is parallel to Vector3.up the cross product is zero, so Vector3.right is used.
             Vector3 orthogonal = Vector3.Cross(v0, Vector3.up).normalized;
             if (orthogonal == Vector3.zero)
@@ -24,11 +21,10 @@ namespace Arms.Math
             Vector3 orthogonal_rotated = Vector3.Cross(v0, orthogonal).normalized;
             float longitude = UnityEngine.Random.Range(0.0f, 360.0f);
             // Mathf.Cos and Mathf.Sin take radians, so the 0 to 360 value here is read as radians.
-            rotation = (Mathf.Cos(longitude) * orthogonal_rotated + Mathf.Sin(longitude) * orthogonal).normalized;
+            Vector3 rotation = (Mathf.Cos(longitude) * orthogonal_rotated + Mathf.Sin(longitude) * orthogonal).normalized;
 
             float angle = UnityEngine.Random.Range(d0, d1);
-            res = Quaternion.AngleAxis(angle, rotation) * v0;
-            return res;
+            return Quaternion.AngleAxis(angle, rotation) * v0;
         }
     }
 }
