@@ -40,7 +40,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J12_GachaAndModifierDropsBecomeCommandCubes()
+        public void GachaAndModifierDropsBecomeCommandCubes()
         {
             Drop(Pickup("GachaT2"));
             PickupPickerController cube = Assert.Single(UnityEngine.Object.FindObjectsOfType<PickupPickerController>());
@@ -99,7 +99,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J13_CatDisplayTrailsItsCarrier()
+        public void CatDisplayTrailsItsCarrier()
         {
             CharacterBody player = Player("Heavy Cat");
             Transform bottom = player.GetComponent<ModelLocator>().modelTransform.GetComponent<ChildLocator>().FindChild("Base");

@@ -12,7 +12,7 @@ namespace Arms.Tests
     public class GrabTests : HostTest
     {
         [Fact]
-        public void J3_CatPowerAddsUpEachCat()
+        public void CatPowerAddsUpEachCat()
         {
             CharacterBody player = Player("Suspicious Cat", "Heavy Cat", "Heavy Cat", "Tall Cat", "Tall Cat", "Tall Cat", "Angry Cat",
                 "Flying Cat", "Flying Cat", "Amphibious Cat", "Cat Navigation Computer", "Metronome Cat", "Metronome Cat");
@@ -32,7 +32,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J4_PromptAndInteractability()
+        public void PromptAndInteractability()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
@@ -65,7 +65,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J5_GrabHoldsTheBodyBeforeThePlayer()
+        public void GrabHoldsTheBodyBeforeThePlayer()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
@@ -89,7 +89,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J5_BodyTooHeavyIsNotGrabbed()
+        public void BodyTooHeavyIsNotGrabbed()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody heavy = Body("BigMonsterBody", new Vector3(0f, 1f, 4f));
@@ -101,7 +101,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J6_DropReleasesOnlyAfterHalfASecond()
+        public void DropReleasesOnlyAfterHalfASecond()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
@@ -128,7 +128,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J7_ThrowSkillThrowsAlongTheAim()
+        public void ThrowSkillThrowsAlongTheAim()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
@@ -164,7 +164,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J7_ThrowSkill2ThrowsOnRelease()
+        public void ThrowSkill2ThrowsOnRelease()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
@@ -184,7 +184,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J14_GrabFromAClientReachesTheServerAndBack()
+        public void GrabFromAClientReachesTheServerAndBack()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));

@@ -23,7 +23,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J8_ThrownBodyDamagesTheBodyItStrikesAndItself()
+        public void ThrownBodyDamagesTheBodyItStrikesAndItself()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody victim = Body("MonsterBody", new Vector3(0f, 3f, 10f));
@@ -35,7 +35,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J8_HeavyBodyStrikesEachBodyOnceUpToItsMass()
+        public void HeavyBodyStrikesEachBodyOnceUpToItsMass()
         {
             CharacterBody player = Player("Suspicious Cat", "Heavy Cat");
             CharacterBody[] victims = Enumerable.Range(1, 4).Select(i => Body("MonsterBody", new Vector3(0f, 3f, 4f + 5f * i))).ToArray();
@@ -51,7 +51,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J8_TeammatesTakeNoDamageWhileHarmTeammatesIsFalse()
+        public void TeammatesTakeNoDamageWhileHarmTeammatesIsFalse()
         {
             CharacterBody player = Player("Suspicious Cat");
             CharacterBody mate = Body("PlayerBody", new Vector3(0f, 3f, 10f), TeamIndex.Player);
@@ -62,7 +62,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J9_ThrowIntoAWallDamagesTheBodyAndEndsTheThrow()
+        public void ThrowIntoAWallDamagesTheBodyAndEndsTheThrow()
         {
             CharacterBody player = Player("Suspicious Cat");
             Wall(new Vector3(0f, 3f, 12f), new Vector3(20f, 20f, 1f));
@@ -74,7 +74,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J10_AngryCatRunsOnKillEffectsOnImpact()
+        public void AngryCatRunsOnKillEffectsOnImpact()
         {
             CharacterBody player = Player("Suspicious Cat", "Angry Cat");
             Wall(new Vector3(0f, 3f, 12f), new Vector3(20f, 20f, 1f));
@@ -86,7 +86,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J10_FlyingCatPlacesAFireworkLauncher()
+        public void FlyingCatPlacesAFireworkLauncher()
         {
             CharacterBody player = Player("Suspicious Cat", "Flying Cat");
             Wall(new Vector3(0f, 3f, 12f), new Vector3(20f, 20f, 1f));
@@ -98,7 +98,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J10_AmphibiousCatSpawnsAnAlliedSquidTurret()
+        public void AmphibiousCatSpawnsAnAlliedSquidTurret()
         {
             CharacterBody player = Player("Suspicious Cat", "Amphibious Cat");
             Wall(new Vector3(0f, 3f, 12f), new Vector3(20f, 20f, 1f));
@@ -118,7 +118,7 @@ namespace Arms.Tests
         private static bool Squid() => Object.FindObjectsOfType<CharacterMaster>().Any(m => m.bodyPrefab.name == "SquidTurretBody");
 
         [Fact]
-        public void J10_MetronomeCatRepeatsTheEventsDuringTheFlight()
+        public void MetronomeCatRepeatsTheEventsDuringTheFlight()
         {
             CharacterBody player = Player("Angry Cat", "Metronome Cat", "Metronome Cat");
             CharacterBody monster = Body("MonsterBody", new Vector3(0f, 1f, 4f));
@@ -138,7 +138,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J10_NavigationCatMarksTheTargetAndHomesOnIt()
+        public void NavigationCatMarksTheTargetAndHomesOnIt()
         {
             CharacterBody player = Player("Suspicious Cat", "Cat Navigation Computer");
             CharacterBody target = Body("MonsterBody", new Vector3(4f, 3f, 30f));
@@ -158,7 +158,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J11_ThrownBodyEnteringAMapZoneStopsWhereTheGamePutsIt()
+        public void ThrownBodyEnteringAMapZoneStopsWhereTheGamePutsIt()
         {
             CharacterBody player = Player("Suspicious Cat");
             GameObject zone = new GameObject("Zone");

@@ -15,7 +15,7 @@ namespace Arms.Tests
     public class LoadTests : HostTest
     {
         [Fact]
-        public void J1_LoadReadsConfigAndRegistersTokensSkillItemsAndHooks()
+        public void LoadReadsConfigAndRegistersTokensSkillItemsAndHooks()
         {
             string config = File.ReadAllText(Host.ConfigFile);
             Assert.Contains("Grab Teammates = false", config);
@@ -63,7 +63,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J2_CatalogHooksEquipBodiesAndBuildOptions()
+        public void CatalogHooksEquipBodiesAndBuildOptions()
         {
             foreach (GameObject body in BodyCatalog.allBodyPrefabs)
             {
@@ -93,7 +93,7 @@ namespace Arms.Tests
         }
 
         [Fact]
-        public void J15_DisabledPluginNoLongerEquipsBodies()
+        public void DisabledPluginNoLongerEquipsBodies()
         {
             GameObject newBody = GameContent.BodyPrefab("LaterBody", 100f, 12f);
             GameContent.bodyPrefabs.Add(newBody);
